@@ -12,7 +12,6 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
     using System.Threading.Tasks;
     using System.Collections.Generic;
     using System.Windows.Forms;
-    using Calbevex.BELVIZA.i10n.LocalLanguages;
     using System.Xml.Serialization;
     using System.Diagnostics;
 
@@ -206,7 +205,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
                         // so the device stays in Error.
                         if (string.IsNullOrEmpty(fd.FileName))
                         {
-                            this.Error = new Exception(LocalLang.NoFile);
+                            this.Error = new Exception(Strings.NoFile);
                             return;
                         }
                         // The stream is opened before the dialog is disposed. The StreamReader

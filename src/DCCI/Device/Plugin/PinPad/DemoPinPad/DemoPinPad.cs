@@ -467,12 +467,13 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
                 return;
             }
 
+            // Detached first, so re-initializing after Stop leaves a single attachment and each
+            // State change is reported once.
+            this.PropertyChanged -= new PropertyChangedEventHandler(PropertyChangedEvent);
             State = Status.States.Initializing;
             // Values are applied before the handler below is attached, so any State changes during
             // SetValues produce no status push.
             SetValues(initParameters);
-            // Re-initializing after Stop attaches the handler again, and each State change is then
-            // reported once per attachment.
             this.PropertyChanged += new PropertyChangedEventHandler(PropertyChangedEvent);
             State = Status.States.Initialized;
         }

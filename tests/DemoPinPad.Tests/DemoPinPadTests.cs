@@ -85,11 +85,6 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad.Tests
             Assert.Null(failure);
         }
 
-        private static IEnumerable<Control> AllControls(Control parent)
-        {
-            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
-        }
-
         [Fact]
         public void IdentifiesItselfFromTheStringsResource()
         {
@@ -236,8 +231,8 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad.Tests
 
             AnswerDialog(() => typed = DemoPinPad.ShowDialog("PIN:", "Pin pad"), dialog =>
             {
-                AllControls(dialog).OfType<TextBox>().Single().Text = "4321";
-                AllControls(dialog).OfType<Button>().Single().PerformClick();
+                dialog.Controls.OfType<TextBox>().Single().Text = "4321";
+                dialog.Controls.OfType<Button>().Single().PerformClick();
             });
 
             Assert.Equal("4321", typed);

@@ -391,7 +391,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
 
         /// <summary>
         /// Blocks until the form closes and returns whatever text was typed, empty if none. The
-        /// form is never disposed here.
+        /// form is disposed once it closes.
         /// </summary>
         public static string ShowDialog(string text, string caption)
         {
@@ -411,7 +411,9 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
             prompt.AcceptButton = confirmation;
 
             prompt.ShowDialog();
-            return inputBox.Text;
+            string typed = inputBox.Text;
+            prompt.Dispose();
+            return typed;
         }
 
         #region Capture Device API Methods

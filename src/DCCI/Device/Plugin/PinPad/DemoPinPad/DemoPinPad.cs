@@ -86,8 +86,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
         public DemoPinPad()
         {
             this.Title = DefaultTitle;
-            PropertyInfo[] pin = this.GetType().GetProperties();
-            foreach (PropertyInfo pi in pin)
+            foreach (PropertyInfo pi in this.GetType().GetProperties())
             {
                 // Add throws on a duplicate key, so two public properties with the same name would
                 // make construction fail.
@@ -227,7 +226,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
                 {
                     Result result = new Result();
                     result.TypeElement = Result.DataTypes.DocumentDataString;
-                    result.DataElement = (object)printData;
+                    result.DataElement = printData;
                     this._capturedResultDelegate(result);
                 }
             }
@@ -257,8 +256,8 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
                         if (_properties.ContainsKey(element.Key) &&
                             _properties[element.Key] is PropertyInfo)
                         {
-                            PropertyInfo Pi = (PropertyInfo)_properties[element.Key];
-                            if (Pi.GetSetMethod() != null)
+                            PropertyInfo property = (PropertyInfo)_properties[element.Key];
+                            if (property.GetSetMethod() != null)
                             {
                                 // Each value is expected to be a PropertyInfo. Any other type
                                 // makes the cast throw, which moves the device to Error and skips
@@ -268,7 +267,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
                                 {
                                     // The value is read from this instance through the supplied
                                     // PropertyInfo, not from another object.
-                                    Pi.SetValue(this, input.GetValue(this, null), null);
+                                    property.SetValue(this, input.GetValue(this, null), null);
                                 }
                             }
                         }
@@ -513,8 +512,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
         {
             // Returns immediately. Start checks the state later on a pool thread, so an invalid
             // state shows up as an Error status, not as an exception.
-            Task TaskStart = new Task(new Action<object>(Start), 1);
-            TaskStart.Start();
+            new Task(new Action<object>(Start), 1).Start();
         }
 
         /// <summary>
@@ -531,8 +529,7 @@ namespace Calbevex.BELVIZA.DCCI.Device.Plugin.PinPad.DemoPinPad
         public override void Stop()
         {
             // Returns immediately. The state checks in the Stop worker run later on a pool thread.
-            Task TaskStop = new Task(new Action<object>(Stop), 2);
-            TaskStop.Start();
+            new Task(new Action<object>(Stop), 2).Start();
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ namespace Calbevex.BELVIZA.Utilities
     using System.Reflection;
     using System.Resources;
     using System.ComponentModel;
-    using System.Globalization;
     using System.Threading;
 
     /// <summary>
@@ -44,10 +43,9 @@ namespace Calbevex.BELVIZA.Utilities
         /// </summary> 
         public static string GetString(string stringID)
         {
-            CultureInfo MyCulture = Thread.CurrentThread.CurrentUICulture;
             // Returns null when the ID is not in the resource set. The null goes back to the
             // caller after the error is logged.
-            string localizedString = ResourceManager.GetString(stringID, MyCulture);
+            string localizedString = ResourceManager.GetString(stringID, Thread.CurrentThread.CurrentUICulture);
             if (string.IsNullOrEmpty(localizedString))
             {
                 Log.WriteError(string.Format("Missing string resource: {0}.\nAssembly: {1}.", stringID,  Assembly.GetExecutingAssembly().FullName));
@@ -66,8 +64,7 @@ namespace Calbevex.BELVIZA.Utilities
             // Null, empty and whitespace-only text skips the lookup and comes back unchanged.
             if( !String.IsNullOrWhiteSpace(text) )
             {
-                CultureInfo MyCulture = Thread.CurrentThread.CurrentUICulture;
-                string localizedString = ResourceManager.GetString(text, MyCulture);
+                string localizedString = ResourceManager.GetString(text, Thread.CurrentThread.CurrentUICulture);
                 // A missing or empty resource keeps the original text, so hard-coded captions pass
                 // through as they are.
                 if( !string.IsNullOrEmpty(localizedString) )
